@@ -9,8 +9,8 @@ using System.Collections;
 public class AchieveData
 {
     /// <summary>
-    /// Indexed by (int)eTYPE, so the entry order must follow the enum: 22 entries for
-    /// SHARE_10_TIMES (0) through DREAM_STAR_COLLECTED (21).
+    /// Indexed by (int)eTYPE, so the entry order must follow the enum: 24 entries for
+    /// SHARE_10_TIMES (0) through INFI_CLEAR_200 (23).
     /// </summary>
     public static readonly string[] ACHIEVE_IDS = new string[] {
         "CgkI5tvDl7sfEAIQAQ",
@@ -34,13 +34,15 @@ public class AchieveData
         "CgkI5tvDl7sfEAIQEw",
         "CgkI5tvDl7sfEAIQFA",
         "CgkI5tvDl7sfEAIQFQ",
-        "CgkI5tvDl7sfEAIQFg"
+        "CgkI5tvDl7sfEAIQFg",
+        "CgkI5tvDl7sfEAIQFw",
+        "CgkI5tvDl7sfEAIQGA"
     };
 
 
     /// <summary>
     /// Values after NONE start at 0, so each type is also an index into ACHIEVE_IDS, the STR_INFO
-    /// tables and mIsCompletes. MAX_TYPE is the count (22). A new type goes before it and needs an
+    /// tables and mIsCompletes. MAX_TYPE is the count (24). A new type goes before it and needs an
     /// entry in every array.
     /// </summary>
     public enum eTYPE
@@ -68,6 +70,8 @@ public class AchieveData
         MEMORY_30_COLLECTED,
         MEMORY_40_COLLECTED,
         DREAM_STAR_COLLECTED,
+        INFI_CLEAR_50,
+        INFI_CLEAR_200,
         MAX_TYPE,
     }
 
@@ -109,6 +113,8 @@ public class AchieveData
         "컬렉션 아이템 30개 획득",
         "컬렉션 아이템 40개 획득",
         "별 컬렉션 획득",
+        "무한 미로 50회 클리어",
+        "무한 미로 200회 클리어",
     };
 
     private static readonly string[] STR_INFO_EN = new string[] {
@@ -134,6 +140,8 @@ public class AchieveData
         "30 Memory Collected",
         "40 Memory Collected",
         "Collected 'Dream Star'",
+        "Infinity Maze 50 Clear",
+        "Infinity Maze 200 Clear",
     };
 
     private static readonly string[] STR_INFO_ES = new string[] {
@@ -159,6 +167,8 @@ public class AchieveData
         "30 memorias recolectadas",
         "40 memorias recolectadas",
         "'Estrella soñada' recolectada",
+        "Laberinto infinito \n 50 logrados",
+        "Laberinto infinito \n 200 logrados",
     };
     #endregion
 
@@ -461,6 +471,20 @@ public class AchieveData
                 b = true;
             }
         }
+        else if (_type == eTYPE.INFI_CLEAR_50)
+        {
+            if (GameData.ClearInf >= 50)
+            {
+                b = true;
+            }
+        }
+        else if (_type == eTYPE.INFI_CLEAR_200)
+        {
+            if (GameData.ClearInf >= 200)
+            {
+                b = true;
+            }
+        }
 
         if (b)
         {
@@ -499,7 +523,8 @@ public class AchieveData
     //  0 : 오일 ,  1 : 텔포
     public static void GetReward(eTYPE _type, out int _item, out int _cnt)
     {
-        // Types with no branch (NONE, MAX_TYPE) give item 0 with count 0.
+        // Types with no branch (NONE, INFI_CLEAR_50, INFI_CLEAR_200, MAX_TYPE) give item 0 with
+        // count 0.
         _item = 0;
         _cnt = 0;
 

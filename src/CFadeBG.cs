@@ -81,7 +81,7 @@ public class CFadeBG : MonoBehaviour
 	/// Moves the sprite one unit in front of the camera along z, shows it and waits 0.1s plus the
 	/// delay before Update starts fading.
 	/// </summary>
-	public void SetState(eSTATE _state, Camera _cam, System.Action _onComplete, float _delay)
+	public void SetState(eSTATE _state, Camera _cam, System.Action _onComplete, float _delay = 0f)
 	{
 		mState = _state;
 		mComplete = _onComplete;

@@ -215,7 +215,7 @@ public class MzPlayer : MonoBehaviour
         }
     }
 
-    private void SetDir(Vector2 _dir)
+    public void SetDir(Vector2 _dir)
     {
         SetDir(_dir, 1f);
     }
@@ -508,7 +508,7 @@ public class MzPlayer : MonoBehaviour
 
         Vector3 cam_pos = WNDPlay.mCam.transform.position;
         cam_pos.z += 5f;
-        if (GameData.GameMode == GameData.eMODE.STAGE)
+        if (GameData.GameMode == GameData.eGAME_MODE.STORY)
         {
             PopupCollection.mInst.Init(true, GameData.GetCollectionStage(GameData.GameMode, GameData.Stage), cam_pos, ClearCollection);
         }

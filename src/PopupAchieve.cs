@@ -1,0 +1,100 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// 업적 팝업. Shows the pending achievements one at a time, or one completed achievement from the
+/// Collection screen, as an AchieveList row. A tap or the back key closes it.
+/// </summary>
+public class PopupAchieve : MonoBehaviour {
+    [SerializeField]
+    private AchieveList mList = null;
+    private System.Action mOnClose = null;
+    public static PopupAchieve mInst = null;
+    private bool mIsPending;
+    private float mTimeScale;
+
+    //============================================================
+    // UnityEvent
+    //============================================================
+    private void Awake()
+    {
+        PopupAchieve.mInst = this;
+        base.enabled = false;
+        base.gameObject.SetActive(false);
+    }
+
+    private void Update()
+    {
+        if (Input.GetMouseButtonUp(0) || Input.GetKeyUp(KeyCode.Escape))
+        {
+            this.ClickClose();
+        }
+    }
+
+    //============================================================
+    // 표시/비표시
+    //============================================================
+
+    /// <summary>
+    /// Pending achievements, one at a time; closing one consumes and grants it.
+    /// </summary>
+    public void Init(Vector3 _pos, System.Action _onClose)
+    {
+        this.mIsPending = true;
+        this.Show(AchieveData.GetOpenType(), _pos, _onClose);
+    }
+
+    /// <summary>
+    /// One completed achievement; nothing is consumed or granted.
+    /// </summary>
+    public void Init(int _id, Vector3 _pos, System.Action _onClose)
+    {
+        this.mIsPending = false;
+        this.Show(_id, _pos, _onClose);
+    }
+
+    private void Show(int _id, Vector3 _pos, System.Action _onClose)
+    {
+        this.mTimeScale = Time.timeScale;
+        Time.timeScale = 0f;
+        base.enabled = true;
+        base.gameObject.SetActive(true);
+        base.transform.position = _pos;
+        this.mOnClose = _onClose;
+        this.SetAchieve(_id);
+    }
+
+    private void SetAchieve(int _id)
+    {
+        this.mList.Set(_id, true);
+        Sound.Play(Sound.eSND.ACHIEVEMENT);
+    }
+
+    /// <summary>
+    /// 닫기
+    /// </summary>
+    private void ClickClose()
+    {
+        if (this.mIsPending)
+        {
+            AchieveData.eTYPE type = (AchieveData.eTYPE)AchieveData.GetOpenType();
+            AchieveData.Pop();
+            AchieveData.ApplyReward(type);
+            GameData.SaveStageItem();
+            if (AchieveData.IsOpenPopup())
+            {
+                this.SetAchieve(AchieveData.GetOpenType());
+                return;
+            }
+        }
+        Time.timeScale = this.mTimeScale;
+        base.enabled = false;
+        base.gameObject.SetActive(false);
+        System.Action onClose = this.mOnClose;
+        this.mOnClose = null;
+        if (onClose != null)
+        {
+            onClose();
+        }
+    }
+}
