@@ -380,13 +380,19 @@ namespace UnityEngine
             }
         }
 
+        // Behaviours enabled during the pass wait for the next frame, as in Unity.
         private static void UpdatePass(string _name)
         {
             StartPass();
-            foreach (Component c in sComps.ToArray())
+            List<MonoBehaviour> list = new List<MonoBehaviour>();
+            foreach (Component c in sComps)
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b != null && b.mStarted && Live(b) && Methods(b.GetType(), _name).Length > 0) { Call(b, _name); }
+                if (b != null && b.mStarted && Live(b) && Methods(b.GetType(), _name).Length > 0) { list.Add(b); }
+            }
+            foreach (MonoBehaviour b in list)
+            {
+                if (Live(b)) { Call(b, _name); }
             }
         }
 
