@@ -9,7 +9,7 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool mSavedGames;
+        public bool SavedGames { get; private set; }
 
         public class Builder
         {
@@ -20,7 +20,7 @@ namespace GooglePlayGames.BasicApi
             public PlayGamesClientConfiguration Build()
             {
                 PlayGamesClientConfiguration c = new PlayGamesClientConfiguration();
-                c.mSavedGames = mSavedGames;
+                c.SavedGames = mSavedGames;
                 return c;
             }
         }

@@ -52,7 +52,7 @@ namespace UnityEngine
     // the OnComplete animation event to its own object, once per start.
     public class Animator : Behaviour
     {
-        public const float CLIP_LENGTH = 0.5f;
+        private const float CLIP_LENGTH = 0.5f;
         public float speed = 1f;
         [NonSerialized] private float mLeft = -1f;
 

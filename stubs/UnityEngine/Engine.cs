@@ -299,10 +299,8 @@ namespace UnityEngine
                 foreach (MethodInfo m in Methods(c.GetType(), _name))
                 {
                     ParameterInfo[] ps = m.GetParameters();
-                    bool fits = ps.Length == 1 && (_arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(_arg));
-                    if (fits && _hasArg) { pick = m; break; }
-                    if (ps.Length == 0 && (pick == null || !_hasArg)) { pick = m; }
-                    else if (fits && pick == null) { pick = m; }
+                    if (ps.Length == 1 && (_arg == null ? ps[0].ParameterType.IsValueType : !ps[0].ParameterType.IsInstanceOfType(_arg))) { continue; }
+                    if (pick == null || (ps.Length == 1) == _hasArg) { pick = m; }
                 }
                 if (pick != null) { Invoke(c, pick, pick.GetParameters().Length == 1 ? new object[] { _arg } : null); }
             }

@@ -52,7 +52,6 @@ namespace UnityEngine
         public float x, y, z;
 
         public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-        public Vector3(float _x, float _y) { x = _x; y = _y; z = 0f; }
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -132,7 +131,6 @@ namespace UnityEngine
         public Color(float _r, float _g, float _b) { r = _r; g = _g; b = _b; a = 1f; }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
     }
 
     public struct Rect
