@@ -55,10 +55,6 @@ namespace UnityEngine
                 b.mAwoken = true;
                 Call(b, "Awake");
             }
-            else if (!b.mEnabled)
-            {
-                return;
-            }
             if (b.mEnabled && !b.mDestroyed && b.gameObject.activeInHierarchy) { Call(b, "OnEnable"); }
         }
 
@@ -226,7 +222,11 @@ namespace UnityEngine
         //----------------------------------------------------------------
         internal static void LoadLevelNow(string _name)
         {
-            foreach (GameObject go in sObjects.ToArray()) { Kill(go); }
+            foreach (GameObject go in sObjects)
+            {
+                go.mDestroyed = true;
+                foreach (Component c in go.mComps) { c.mDestroyed = true; }
+            }
             sObjects.Clear();
             sComps.Clear();
             sRoutines.Clear();
