@@ -24,7 +24,7 @@ namespace UnityEngine
         private static Dictionary<long, Collider2D[]> sPairCols = new Dictionary<long, Collider2D[]>();
         private static Collider2D sTouched;
         private static int sNextId;
-        private static Dictionary<string, MethodInfo[]> sMethods = new Dictionary<string, MethodInfo[]>();
+        private static Dictionary<(Type, string), MethodInfo[]> sMethods = new Dictionary<(Type, string), MethodInfo[]>();
 
         //----------------------------------------------------------------
         // creation, waking, activation
@@ -248,9 +248,8 @@ namespace UnityEngine
         //----------------------------------------------------------------
         private static MethodInfo[] Methods(Type _type, string _name)
         {
-            string key = _type.FullName + ":" + _name;
             MethodInfo[] found;
-            if (!sMethods.TryGetValue(key, out found))
+            if (!sMethods.TryGetValue((_type, _name), out found))
             {
                 List<MethodInfo> list = new List<MethodInfo>();
                 for (Type t = _type; t != null && t != typeof(Object); t = t.BaseType)
@@ -261,7 +260,7 @@ namespace UnityEngine
                     }
                 }
                 found = list.ToArray();
-                sMethods[key] = found;
+                sMethods[(_type, _name)] = found;
             }
             return found;
         }
