@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -44,16 +43,6 @@ public static class Game
     }
 
     public static string SpriteOf(string _path) { return Find(_path).GetComponent<tk2dSprite>().CurrentSprite.name; }
-
-    public static object Field(object _target, string _name)
-    {
-        for (Type t = _target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(_name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { return f.GetValue(_target is Type ? null : _target); }
-        }
-        throw new MissingFieldException(_name);
-    }
 
     // Title, story select, then the centred board: play from stage _stage with _clear stages cleared.
     public static void Play(int _clear, int _stage, int _oil = 0, int _teleport = 0)

@@ -5,17 +5,22 @@ using UnityEngine;
 /// </summary>
 public static partial class Views
 {
-    // The window's own collider, behind its buttons: the drag area.
-    private static GameObject Window(string _name)
+    // A window's root and background; with _dragArea, its own full-screen collider, behind its
+    // buttons, takes the drags.
+    private static GameObject Window(string _name, bool _dragArea)
     {
         GameObject root = Obj(_name, null, 0f, 0f, 0f);
         Sprite("bg", root.transform, _name + "_bg", 0f, 0f, 0.5f);
+        if (_dragArea)
+        {
+            Box(root, SW, SH, false);
+        }
         return root;
     }
 
     private static GameObject WNDTitle()
     {
-        GameObject root = Window("WNDTitle");
+        GameObject root = Window("WNDTitle", false);
         WNDTitle title = root.AddComponent<WNDTitle>();
         Transform t = root.transform;
 
@@ -48,8 +53,7 @@ public static partial class Views
 
     private static GameObject WNDStory()
     {
-        GameObject root = Window("WNDStory");
-        Box(root, SW, SH, false);
+        GameObject root = Window("WNDStory", true);
         WNDStory story = root.AddComponent<WNDStory>();
         Transform t = root.transform;
 
@@ -95,8 +99,7 @@ public static partial class Views
 
     private static GameObject WNDCollection()
     {
-        GameObject root = Window("WNDCollection");
-        Box(root, SW, SH, false);
+        GameObject root = Window("WNDCollection", true);
         WNDCollection coll = root.AddComponent<WNDCollection>();
         Transform t = root.transform;
 
@@ -138,7 +141,7 @@ public static partial class Views
 
     private static GameObject WNDInfinity()
     {
-        GameObject root = Window("WNDInfinity");
+        GameObject root = Window("WNDInfinity", false);
         WNDInfinity inf = root.AddComponent<WNDInfinity>();
         Transform t = root.transform;
 
