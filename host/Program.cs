@@ -79,7 +79,8 @@ public static class Program
         return true;
     }
 
-    // One line an active object: name, sprite, text, alpha and world position.
+    // One line an active object: name, sprite, text (a TextMesh's or a GUIText's), alpha, a switched
+    // off animator and world position.
     private static void Show(GameObject _g, int _depth)
     {
         StringBuilder sb = new StringBuilder(new string(' ', _depth * 2) + _g.name);
@@ -87,7 +88,11 @@ public static class Program
         if (sp != null) { sb.Append(" [" + sp.CurrentSprite.name + "]"); }
         TextMesh tm = _g.GetComponent<TextMesh>();
         if (tm != null) { sb.Append(" \"" + tm.text.Replace("\n", "\\n") + "\""); }
+        GUIText gt = _g.GetComponent<GUIText>();
+        if (gt != null) { sb.Append(" \"" + gt.text + "\""); }
         if (sp != null && sp.color.a < 1f) { sb.Append(string.Format(CultureInfo.InvariantCulture, " alpha {0:0.00}", sp.color.a)); }
+        Animator an = _g.GetComponent<Animator>();
+        if (an != null && !an.enabled) { sb.Append(" animator off"); }
         sb.Append(" " + _g.transform.position);
         Console.WriteLine(sb.ToString());
         for (int i = 0; i < _g.transform.childCount; i++)

@@ -11,6 +11,7 @@ public class PopupAchieve : MonoBehaviour {
     private System.Action mOnClose = null;
     public static PopupAchieve mInst = null;
     private bool mIsPending;
+    private bool mIsTouch;
     private float mTimeScale;
 
     //============================================================
@@ -25,7 +26,12 @@ public class PopupAchieve : MonoBehaviour {
 
     private void Update()
     {
-        if (Input.GetMouseButtonUp(0) || Input.GetKeyUp(KeyCode.Escape))
+        // Only a touch that starts while the popup is open closes it.
+        if (Input.GetMouseButtonDown(0))
+        {
+            this.mIsTouch = true;
+        }
+        if ((this.mIsTouch && Input.GetMouseButtonUp(0)) || Input.GetKeyUp(KeyCode.Escape))
         {
             this.ClickClose();
         }
@@ -36,7 +42,7 @@ public class PopupAchieve : MonoBehaviour {
     //============================================================
 
     /// <summary>
-    /// Pending achievements, one at a time; closing one consumes and grants it.
+    /// Pending achievements, one at a time; showing one grants it and closing it consumes it.
     /// </summary>
     public void Init(Vector3 _pos, System.Action _onClose)
     {
@@ -57,6 +63,7 @@ public class PopupAchieve : MonoBehaviour {
     {
         this.mTimeScale = Time.timeScale;
         Time.timeScale = 0f;
+        this.mIsTouch = false;
         base.enabled = true;
         base.gameObject.SetActive(true);
         base.transform.position = _pos;
@@ -68,6 +75,11 @@ public class PopupAchieve : MonoBehaviour {
     {
         this.mList.Set(_id, true);
         Sound.Play(Sound.eSND.ACHIEVEMENT);
+        if (this.mIsPending)
+        {
+            AchieveData.ApplyReward((AchieveData.eTYPE)_id);
+            GameData.SaveStageItem();
+        }
     }
 
     /// <summary>
@@ -77,10 +89,7 @@ public class PopupAchieve : MonoBehaviour {
     {
         if (this.mIsPending)
         {
-            AchieveData.eTYPE type = (AchieveData.eTYPE)AchieveData.GetOpenType();
             AchieveData.Pop();
-            AchieveData.ApplyReward(type);
-            GameData.SaveStageItem();
             if (AchieveData.IsOpenPopup())
             {
                 this.SetAchieve(AchieveData.GetOpenType());

@@ -11,6 +11,7 @@ public class PopupCollection : MonoBehaviour {
     private System.Action mOnClose = null;
     public static PopupCollection mInst = null;
     private bool mIsNew;
+    private bool mIsTouch;
     private float mTimeScale;
 
     //============================================================
@@ -25,7 +26,12 @@ public class PopupCollection : MonoBehaviour {
 
     private void Update()
     {
-        if (Input.GetMouseButtonUp(0) || Input.GetKeyUp(KeyCode.Escape))
+        // Only a touch that starts while the popup is open closes it.
+        if (Input.GetMouseButtonDown(0))
+        {
+            this.mIsTouch = true;
+        }
+        if ((this.mIsTouch && Input.GetMouseButtonUp(0)) || Input.GetKeyUp(KeyCode.Escape))
         {
             this.ClickClose();
         }
@@ -59,6 +65,7 @@ public class PopupCollection : MonoBehaviour {
 
         this.mTimeScale = Time.timeScale;
         Time.timeScale = 0f;
+        this.mIsTouch = false;
         base.enabled = true;
         base.gameObject.SetActive(true);
         base.transform.position = _pos;

@@ -94,6 +94,7 @@ public class PopupRetry : MonoBehaviour {
 
 	private void CloseConfig()
 	{
+		Time.timeScale = 0f;
 		enabled = true;
 		mSetting.gameObject.SetActive(true);
 	}

@@ -273,14 +273,12 @@ public class WNDPlay : MonoBehaviour
 					GameData.NonuseOil = true;
                     if (AchieveData.Check(AchieveData.eTYPE.NOT_USE_OIL_CHAPTER_5_CLEAR)) {
            				AchieveData.Add(AchieveData.eTYPE.NOT_USE_OIL_CHAPTER_5_CLEAR);
-						AchieveData.ApplyReward(AchieveData.eTYPE.NOT_USE_OIL_CHAPTER_5_CLEAR);
                     }
 				}
 				if (!mUseTele) {
 					GameData.NonuseTele = true;
                     if (AchieveData.Check(AchieveData.eTYPE.NOT_USE_TELEPORT_CHAPTER_5_CLEAR)) {
 						AchieveData.Add(AchieveData.eTYPE.NOT_USE_TELEPORT_CHAPTER_5_CLEAR);
-						AchieveData.ApplyReward(AchieveData.eTYPE.NOT_USE_TELEPORT_CHAPTER_5_CLEAR);
                     }
 				}
 			} 

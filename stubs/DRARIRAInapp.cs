@@ -1,5 +1,5 @@
-// Stand-in for the billing service: it keeps what the shop set up and answers every purchase unpaid,
-// unless a test's own call lets the next one succeed.
+// Stand-in for the billing service: it answers every purchase unpaid, unless a test's own call lets
+// the next one succeed.
 using System;
 using UnityEngine;
 
@@ -7,10 +7,6 @@ public class DRARIRAInapp
 {
     private static DRARIRAInapp sInstance;
     private bool mNextPaid;
-
-    public string PublicKey { get; private set; }
-    public string[] ProductIds { get; private set; }
-    public Action<string> OnRestored { get; private set; }
 
     public static DRARIRAInapp Instance
     {
@@ -21,12 +17,7 @@ public class DRARIRAInapp
         }
     }
 
-    public void Init(string _publicKey, string[] _productIds, Action<string> _onRestored)
-    {
-        PublicKey = _publicKey;
-        ProductIds = _productIds;
-        OnRestored = _onRestored;
-    }
+    public void Init(string _publicKey, string[] _productIds, Action<string> _onRestored) { }
 
     // For tests only: the next purchase is paid.
     public void LetNextPurchaseSucceed() { mNextPaid = true; }

@@ -87,11 +87,11 @@ public class JobTests
 
         DRARIRAInapp.Instance.LetNextPurchaseSucceed();
         Game.Tap("btn_buy2");
-        Assert.Equal(10, GameData.Oil);
         Assert.True(GameData.IsBuyIAP);
         Assert.True(AchieveData.IsComplete(AchieveData.eTYPE.FIRST_PURCHASE));
         Assert.NotNull(Game.Find("PopupAchieve"));
         Assert.Null(Game.Find("PopupShop"));
+        Assert.Equal(20, GameData.Oil);
         Game.Tap("PopupAchieve");
         Assert.Equal(20, GameData.Oil);
         Assert.NotNull(Game.Find("PopupShop"));
@@ -125,20 +125,24 @@ public class JobTests
     public void StorySelectScrollsJumpsToChaptersAndStartsTheCentredStage()
     {
         Game.Title();
-        GameData.ClearStage = 30;
+        GameData.ClearStage = 20;
         Game.Tap("btn_story");
         Driver.Run(5f);
-        Assert.Equal(31, Story.Centre());
+        Assert.Equal(21, Story.Centre());
         Driver.Drag("WNDStory(Clone)", 4f, 0f, 0.5f);
         Driver.Run(2f);
-        Assert.Equal(30, Story.Centre());
-        Assert.Equal("thumb_30", Story.CentreBoard().Find("thumbnail").GetComponent<tk2dSprite>().CurrentSprite.name);
+        Assert.Equal(20, Story.Centre());
+        Assert.Equal("thumb_20", Story.CentreBoard().Find("thumbnail").GetComponent<tk2dSprite>().CurrentSprite.name);
         for (int i = 0; i < 3; i++)
         {
             Driver.Drag("WNDStory(Clone)", -4f, 0f, 0.5f);
             Driver.Run(2f);
         }
-        Assert.Equal(31, Story.Centre());
+        Assert.Equal(21, Story.Centre());
+        Game.Tap("chapter4");
+        Driver.Run(2f);
+        Assert.NotNull(Game.Find("WNDStory(Clone)"));
+        Assert.Null(Game.Find("WNDPlay(Clone)"));
         Game.Tap("chapter1");
         Driver.Run(1f);
         Assert.Equal(1, Story.Centre());
@@ -235,12 +239,17 @@ public class JobTests
         Assert.Equal(WNDPlay.eSTATE.PLAY, WNDPlay.state);
         Assert.Equal(2, GameData.Teleport);
 
+        GameData.UseTelCnt = 9;
         Game.Tap("btn_tele");
         Vector3 target = CMap.mInst.GetTilePos(4, 14);
         Game.TapAt(target);
-        Assert.Equal(1, GameData.Teleport);
+        Assert.Equal("Use Teleport - 10 times", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
+        Assert.Equal(3, GameData.Teleport);
+        Assert.Equal("num_3", Game.SpriteOf("btn_tele/count/num2"));
         Assert.Equal(target.x, MzPlayer.mInst.POS.x, 3);
         Assert.Equal(target.y, MzPlayer.mInst.POS.y, 3);
+        Game.Tap("PopupAchieve");
+        Assert.Equal(3, GameData.Teleport);
         Driver.Run(1f);
         Assert.Equal(WNDPlay.eSTATE.PLAY, WNDPlay.state);
 
@@ -256,7 +265,8 @@ public class JobTests
     public void TheMemoryBoxGivesItsMemory()
     {
         Game.Play(10, 11);
-        Game.Walk(Game.Find("cbox").transform.position);
+        Game.Walk(Game.Find("cbox").transform.position + new Vector3(0f, 0.72f, 0f));
+        Driver.Drag("joystick", 0f, -1f, 0.3f);
         Driver.Run(0.1f);
         Assert.Null(Game.Find("cbox"));
         Assert.Equal("A_2", Game.SpriteOf("PopupCollection/picture"));
@@ -284,6 +294,14 @@ public class JobTests
         Assert.Null(Game.Find("PopupRetry"));
         Assert.Equal(1f, Time.timeScale);
         Assert.True(CTimer.mInst.enabled);
+
+        Driver.Back();
+        Game.Tap("PopupRetry/btn_config");
+        Game.Tap("PopupConfig/btn_exit");
+        Assert.NotNull(Game.Find("PopupRetry"));
+        Assert.Equal(0f, Time.timeScale);
+        Driver.Back();
+        Assert.Equal(1f, Time.timeScale);
 
         Game.Walk(CMap.mInst.KeyPos);
         Driver.Back();
@@ -378,23 +396,29 @@ public class JobTests
     [Fact]
     public void PendingAchievementsShowOneByOneAndGrantOnce()
     {
-        Game.Play(9, 10);
+        Game.Play(40, 41);
+        for (AchieveData.eTYPE t = AchieveData.eTYPE.FIRST_STAGE_CLEAR; t <= AchieveData.eTYPE.CHAPTER_4_CLEAR; t++) { AchieveData.Check(t); }
         Game.Walk(CMap.mInst.KeyPos);
         Game.Walk(CMap.mInst.ExitGatePos);
-        Driver.Run(2.2f);
-        Game.Until(() => Game.Find("PopupAchieve") != null, 10f);
-        Assert.Equal("First stage Clear", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
-        Assert.Equal("3", Game.SpriteOf("PopupAchieve/achieve/count/num2").Substring(9));
+        Game.Until(() => Game.Find("PopupAchieve") != null, 12f);
+        Assert.Equal("Maze 41-50 Stage Clear\nWithout Used Oil", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
+        Assert.Equal(10, GameData.Oil);
         Game.Tap("PopupAchieve");
-        Assert.Equal(3, GameData.Oil);
-        Assert.Equal("Maze 1-10 Chapter Clear", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
+        Assert.Equal("Maze 41-50 Stage Clear\nWithout Used Teleport", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
+        Assert.Equal(3, GameData.Teleport);
         Game.Tap("PopupAchieve");
         Assert.Null(Game.Find("PopupAchieve"));
-        Assert.Equal(8, GameData.Oil);
-        Assert.Equal("8", Saves.StageItem()[3]);
+        Assert.Equal(new string[] { "10", "3" }, new string[] { Saves.StageItem()[3], Saves.StageItem()[6] });
+
         Driver.Run(3f);
-        Assert.Equal(8, GameData.Oil);
-        Assert.Equal("dn_1_en", Game.SpriteOf("WNDStory(Clone)/title"));
+        Driver.Drag("WNDStory(Clone)", -4f, 0f, 0.5f);
+        Driver.Run(2f);
+        Game.TapAt(new Vector3(0f, -0.4f, 10f));
+        Driver.Run(4f);
+        Assert.Equal(42, GameData.Stage);
+        Assert.Equal("num_0", Game.SpriteOf("btn_oil/count/num2"));
+        Assert.Equal("num_1", Game.SpriteOf("btn_oil/count/num1"));
+        Assert.Equal("num_3", Game.SpriteOf("btn_tele/count/num2"));
         Game.NoErrors();
     }
 

@@ -115,8 +115,16 @@ public class RuleTests
     [Fact]
     public void TheMapsWalkableGridAndWarpPairs()
     {
-        Game.Play(0, 1);
+        Game.Play(0, 1, 0, 1);
         CMap map = CMap.mInst;
+        Animator key = map.mKey.GetComponent<Animator>();
+        Assert.True(key.enabled);
+        Game.Walk(map.GetTilePos(11, 1));
+        Game.Tap("btn_tele");
+        Assert.False(key.enabled);
+        Game.Tap("btn_tele");
+        Assert.True(key.enabled);
+
         Assert.Equal(13 * 0.36f, map.W, 4);
         Assert.Equal(16 * 0.36f, map.H, 4);
         map.MakeMoveTileGrid(map.GetTilePos(10, 10));
@@ -250,13 +258,10 @@ public class RuleTests
     public void TheFpsCounterCountsTheLastSecond()
     {
         Game.Boot();
-        Driver.Run(0.2f);
-        GameObject g = new GameObject("fps");
-        g.AddComponent<GUIText>();
-        g.AddComponent<ChkFPS>();
-        Driver.Run(1.5f);
-        Assert.Equal("FPS : 49", g.guiText.text);
-        Driver.Run(1f);
-        Assert.Matches("^FPS : 6[01]$", g.guiText.text);
+        Game.Until(() => Game.Find("FPS") != null, 5f);
+        Driver.Frame();
+        Assert.Equal("FPS : 1", Game.Find("FPS").guiText.text);
+        Driver.Run(1.1f);
+        Assert.Matches("^FPS : 6[01]$", Game.Find("FPS").guiText.text);
     }
 }

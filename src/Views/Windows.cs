@@ -53,9 +53,11 @@ public static partial class Views
 
     private static GameObject WNDStory()
     {
-        GameObject root = Window("WNDStory", true);
+        GameObject root = Window("WNDStory", false);
         WNDStory story = root.AddComponent<WNDStory>();
         Transform t = root.transform;
+        // The drag area: the band of the boards, below the chapters and the walking character.
+        Box(root, SW, 4f, false).center = new Vector2(0f, -0.4f);
 
         Set(story, "mTitle", Sprite("title", t, "dn_0_en", 0f, 4.8f, -0.1f));
         Set(story, "mAnimTitle", Anim("anim_class", t, 0f, 4.8f, -0.2f, t, "FinishBreakClass"));

@@ -14,7 +14,6 @@ namespace Facebook
     public class FBResult
     {
         public string Error;
-        public string Text;
     }
 
     public static class FB
@@ -53,7 +52,6 @@ namespace Facebook
             else if (_query == "me/photos" && _method == HttpMethod.POST && _form != null && _form.mBinary.ContainsKey("image"))
             {
                 PostedImages.Add(_form.mBinary["image"]);
-                r.Text = "{\"id\":\"" + PostedImages.Count + "\"}";
             }
             else
             {

@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games: once activated it is Social.Active; sign-in answers not signed in
-// unless a test lets it succeed; signed in, reports are kept and answered true.
+// unless a test lets it succeed; signed in, achievement progress is kept and reports are answered
+// true.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,20 +10,10 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool SavedGames { get; private set; }
-
         public class Builder
         {
-            private bool mSavedGames;
-
-            public Builder EnableSavedGames() { mSavedGames = true; return this; }
-
-            public PlayGamesClientConfiguration Build()
-            {
-                PlayGamesClientConfiguration c = new PlayGamesClientConfiguration();
-                c.SavedGames = mSavedGames;
-                return c;
-            }
+            public Builder EnableSavedGames() { return this; }
+            public PlayGamesClientConfiguration Build() { return new PlayGamesClientConfiguration(); }
         }
     }
 }
@@ -39,9 +30,7 @@ namespace GooglePlayGames
 
         public static bool DebugLogEnabled;
         public static PlayGamesPlatform Instance { get { return sInstance; } }
-        public PlayGamesClientConfiguration Configuration { get; private set; }
         public readonly Dictionary<string, double> Progress = new Dictionary<string, double>();
-        public readonly Dictionary<string, long> Scores = new Dictionary<string, long>();
 
         // For tests only: the next sign-ins succeed.
         public static void LetSignInSucceed() { sSignInAllowed = true; }
@@ -49,7 +38,6 @@ namespace GooglePlayGames
         public static void InitializeInstance(PlayGamesClientConfiguration _config)
         {
             if (sInstance == null) { sInstance = new PlayGamesPlatform(); }
-            sInstance.Configuration = _config;
         }
 
         public static PlayGamesPlatform Activate()
@@ -80,7 +68,6 @@ namespace GooglePlayGames
 
         public void ReportScore(long _score, string _board, Action<bool> _callback)
         {
-            if (mSignedIn) { Scores[_board] = _score; }
             if (_callback != null) { _callback(mSignedIn); }
         }
 

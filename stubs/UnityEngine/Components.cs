@@ -158,10 +158,12 @@ namespace UnityEngine
         }
     }
 
+    // Seen or not by a camera, as the engine last found it.
     public class Renderer : Component
     {
         public bool castShadows = true;
         public bool receiveShadows = true;
+        internal bool mVisible;
     }
 
     // A silent placeholder clip.

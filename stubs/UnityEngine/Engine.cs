@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's runtime: object lifecycle (Awake, OnEnable, Start, the update
-// passes), coroutines, messages, touches, 2D physics, destroys and scene loading, run one frame at a
-// time by the Driver (see ../shared/design.md, "The engine stand-in").
+// passes), coroutines, messages, touches, 2D physics, renderer visibility, destroys and scene
+// loading, run one frame at a time by the Driver.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -409,6 +409,7 @@ namespace UnityEngine
                 if (a != null && Live(a)) { a.Tick(); }
             }
             UpdatePass("LateUpdate");
+            Visibility();
             RunRoutines(true);
             FlushDestroys();
             if (sNextLevel != null)
@@ -416,6 +417,35 @@ namespace UnityEngine
                 string level = sNextLevel;
                 sNextLevel = null;
                 LoadLevelNow(level);
+            }
+        }
+
+        //----------------------------------------------------------------
+        // rendering: a renderer is seen while its position is in a live camera's view
+        //----------------------------------------------------------------
+        private static void Visibility()
+        {
+            List<Camera> cams = new List<Camera>();
+            foreach (Component c in sComps)
+            {
+                Camera cam = c as Camera;
+                if (cam != null && Live(cam)) { cams.Add(cam); }
+            }
+            foreach (Component c in sComps.ToArray())
+            {
+                Renderer r = c as Renderer;
+                if (r == null || !Live(r)) { continue; }
+                Vector3 pos = r.transform.position;
+                bool seen = cams.Exists(cam =>
+                {
+                    Vector3 p = cam.WorldToScreenPoint(pos);
+                    return p.z >= 0f && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
+                });
+                if (seen != r.mVisible)
+                {
+                    r.mVisible = seen;
+                    Send(r.gameObject, seen ? "OnBecameVisible" : "OnBecameInvisible", null, false);
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Rect, Mathf): the members
 // the scripts use, with Unity's rules (vectors compare equal within 1e-5).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -16,7 +17,6 @@ namespace UnityEngine
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
 
         public void Normalize()
         {
@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public override bool Equals(object _o) { return _o is Vector2 && this == (Vector2)_o; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-        public override string ToString() { return string.Format("({0:0.00}, {1:0.00})", x, y); }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00})", x, y); }
     }
 
     public struct Vector3
@@ -76,7 +76,7 @@ namespace UnityEngine
 
         public override bool Equals(object _o) { return _o is Vector3 && this == (Vector3)_o; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-        public override string ToString() { return string.Format("({0:0.00}, {1:0.00}, {2:0.00})", x, y, z); }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", x, y, z); }
     }
 
     public struct Quaternion

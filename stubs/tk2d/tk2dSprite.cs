@@ -58,11 +58,9 @@ public class tk2dSpriteAnimator : MonoBehaviour
     [NonSerialized] private tk2dSpriteAnimationClip mClip;
     [NonSerialized] private int mFrame;
     [NonSerialized] private bool mPlaying;
-    [NonSerialized] private bool mPaused;
 
     public tk2dSpriteAnimationClip CurrentClip { get { return mClip; } }
     public int CurrentFrame { get { return mFrame; } }
-    public bool Paused { get { return mPaused; } }
 
     public void Play(string _name) { PlayFromFrame(_name, 0); }
 
@@ -72,12 +70,12 @@ public class tk2dSpriteAnimator : MonoBehaviour
         mClip.name = _name;
         mFrame = _frame;
         mPlaying = true;
-        mPaused = false;
     }
 
     public void Stop() { mPlaying = false; mFrame = 0; }
-    public void Pause() { mPaused = true; }
-    public void Resume() { mPaused = false; }
+    // No frames run, so pausing changes nothing.
+    public void Pause() { }
+    public void Resume() { }
     public bool IsPlaying(string _name) { return mPlaying && mClip != null && mClip.name == _name; }
 }
 
