@@ -408,7 +408,8 @@ public class JobTests
         Assert.Equal(3, GameData.Teleport);
         Game.Tap("PopupAchieve");
         Assert.Null(Game.Find("PopupAchieve"));
-        Assert.Equal(new string[] { "10", "3" }, new string[] { Saves.StageItem()[3], Saves.StageItem()[6] });
+        string[] items = Saves.StageItem();
+        Assert.Equal(new string[] { "10", "3" }, new string[] { items[3], items[6] });
 
         Driver.Run(3f);
         Driver.Drag("WNDStory(Clone)", -4f, 0f, 0.5f);
