@@ -42,7 +42,8 @@ public class PopupAchieve : MonoBehaviour {
     //============================================================
 
     /// <summary>
-    /// Pending achievements, one at a time; showing one grants it and closing it consumes it.
+    /// Pending achievements, one at a time; showing one grants it (onto the item buttons in play)
+    /// and closing it consumes it.
     /// </summary>
     public void Init(Vector3 _pos, System.Action _onClose)
     {
@@ -79,6 +80,10 @@ public class PopupAchieve : MonoBehaviour {
         {
             AchieveData.ApplyReward((AchieveData.eTYPE)_id);
             GameData.SaveStageItem();
+            if (UI.mInst != null)
+            {
+                UI.mInst.SetItemNum(GameData.Oil, GameData.Teleport);
+            }
         }
     }
 

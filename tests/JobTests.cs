@@ -77,8 +77,8 @@ public class JobTests
     [Fact]
     public void ShopAddsNothingUnpaidAndItemsWhenPaid()
     {
-        Game.Title();
-        Game.Tap("btn_pbox");
+        Game.Play(0, 1);
+        Game.Tap("btn_oil");
         Game.Tap("btn_buy2");
         Assert.Equal("Purchase Failure!", Game.Find("PopupShop/toast").GetComponent<TextMesh>().text);
         Assert.Null(Game.Find("Indicator"));
@@ -92,6 +92,7 @@ public class JobTests
         Assert.NotNull(Game.Find("PopupAchieve"));
         Assert.Null(Game.Find("PopupShop"));
         Assert.Equal(20, GameData.Oil);
+        Assert.Equal("num_2", Game.SpriteOf("btn_oil/count/num1"));
         Game.Tap("PopupAchieve");
         Assert.Equal(20, GameData.Oil);
         Assert.NotNull(Game.Find("PopupShop"));
