@@ -82,6 +82,7 @@ public class DRARIRAFacebook : MonoBehaviour
     {
         mIsFBInit = true;
         enabled = true;
+        mIsUploading = true;
 
         if (FB.IsLoggedIn)
         {

@@ -132,11 +132,9 @@ public class DRARIRAGoogleGameCenter
             }
             else
             {
-                // Steps are passed as progress; once any report succeeds the id is treated as done
-                // and further increments are skipped.
-                Social.ReportProgress(_achId, _steps, delegate(bool _ret)
+                // Each call adds its steps; only an unlock marks the id as done.
+                GooglePlayGames.PlayGamesPlatform.Instance.IncrementAchievement(_achId, _steps, delegate(bool _ret)
                 {
-                    mAchList[_achId] = _ret;
                     if (_callback != null)
                     {
                         _callback(_ret);

@@ -374,7 +374,7 @@ public class GameData
 	}
 
 	public static void AddShareCnt(int _a) {
-		int s_cnt = ShareCnt + 1;
+		int s_cnt = ShareCnt + _a;
 		if(s_cnt >= 10)
 			s_cnt = 10;
 		mShareCnt.Set(s_cnt);

@@ -308,9 +308,6 @@ public class WNDInfinity : MonoBehaviour
         if (GameData.IsOpenClass()) {
             KeyLock.mInst.SetLock(true);
             GameData.CloseClass();
-            // This coroutine also runs again from Update once the shake ends, so the break
-            // animation is started twice.
-            StartCoroutine(StartBreakClass());
             int currClass = (int)GameData.TClass;
 
             mTitle.gameObject.SetActive(true);

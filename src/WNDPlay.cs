@@ -167,8 +167,8 @@ public class WNDPlay : MonoBehaviour
 
 		CFadeBG.mInst.SetState(CFadeBG.eSTATE.FADE_OUT, mCam, GoStart, 1f);
 
-		// An ad shows on every fourth play, for counts 4, 8 and so on, and never on 0. Finish,
-		// GoBack and GameOver add to the count.
+		// An ad shows on every fourth play, for counts 4, 8 and so on, and never on 0. Finish and
+		// GoBack, which GameOver fades to, add to the count.
 		if (App.PLAY_CNT > 0 && App.PLAY_CNT % 4 == 0) {
 			ADMgr.Show();
 		}
@@ -439,6 +439,5 @@ public class WNDPlay : MonoBehaviour
 		MzPlayer.mInst.SetDir(Vector2.zero);
 
 		CFadeBG.mInst.SetState(CFadeBG.eSTATE.FADE_IN, mCam, GoBack);
-		App.PLAY_CNT++;
 	}
 }

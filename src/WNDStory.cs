@@ -633,7 +633,7 @@ public class WNDStory : MonoBehaviour {
 		// right of it. mLists is then rotated left so it stays ordered by position.
 		if ( mx >= -4f && mx < 0 ) {
 			pos = mBoards[left.mIdx].transform.localPosition;
-			if ( pos.x < -8f && right.mStage <= GetMaxStage() ) {
+			if ( pos.x < -8f && right.mStage < GetMaxStage() ) {
 				left.mStage = right.mStage + 1;
 				SetBoard(left.mIdx, left.mStage, mBoards[right.mIdx].transform.localPosition.x + 4f, BOARD_MIN_SCALE);
 				
@@ -907,7 +907,6 @@ public class WNDStory : MonoBehaviour {
 			// title. mDelay is reset here so the shake timing starts fresh.
 			KeyLock.mInst.SetLock(true);
 			GameData.CloseClass();
-			StartCoroutine(StartBreakClass());
 			int cls = (int)GameData.TClass;
 			SetTitle(cls);
 			mAnimTitle.gameObject.SetActive(true);

@@ -160,7 +160,7 @@ public class WNDTitle : MonoBehaviour
         }
         else if( mState == 3 )
         {
-            mLeftBtns.gameObject.SetActive( false );
+            mLeftBtns.gameObject.SetActive( true );
             mCBOX_BTN.GetComponent< BoxCollider2D >().enabled   = true;
             mState              = 4;
             KeyLock.mInst.SetLock( false );

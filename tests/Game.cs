@@ -86,7 +86,7 @@ public static class Game
     public static void NoErrors() { Assert.Empty(Driver.Errors); }
 }
 
-// The stage that the story select screen shows on its centred board.
+// The stage that a board of the story select screen shows, the centred one by default.
 public static class Story
 {
     public static Transform CentreBoard()
@@ -100,15 +100,16 @@ public static class Story
         return best;
     }
 
-    public static int Centre()
+    public static int Centre() { return Stage(CentreBoard()); }
+
+    public static int Stage(Transform _board)
     {
-        Transform b = CentreBoard();
-        Transform thumb = b.Find("thumbnail");
+        Transform thumb = _board.Find("thumbnail");
         if (thumb.gameObject.activeSelf) { return int.Parse(thumb.GetComponent<tk2dSprite>().CurrentSprite.name.Substring(6)); }
         string num = string.Empty;
         foreach (string n in new string[] { "num1", "num2" })
         {
-            if (b.Find(n).gameObject.activeSelf) { num += b.Find(n).GetComponent<tk2dSprite>().CurrentSprite.name.Substring(4); }
+            if (_board.Find(n).gameObject.activeSelf) { num += _board.Find(n).GetComponent<tk2dSprite>().CurrentSprite.name.Substring(4); }
         }
         return int.Parse(num);
     }

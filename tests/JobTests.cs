@@ -17,8 +17,10 @@ public class JobTests
         Assert.NotNull(Game.Find("WNDTitle(Clone)"));
         Assert.True(File.Exists(Path.Combine(Game.Dir, "save1.dat")));
         Assert.True(File.Exists(Path.Combine(Game.Dir, "save2.dat")));
+        Assert.Null(Game.Find("btn_gamecenter"));
         Driver.Run(5.6f);
         Assert.Null(Game.Find("WNDTitle(Clone)/gamma"));
+        Assert.NotNull(Game.Find("left buttons/btn_gamecenter"));
         Assert.Equal(1f, Game.Find("WNDTitle(Clone)/logo").GetComponent<tk2dSprite>().color.a);
         Assert.True(Sound.IsPlaying(Sound.eSND.TITLE_BGM));
         Assert.Null(Game.Find("KeyLock"));
@@ -117,6 +119,11 @@ public class JobTests
         Assert.Equal(100.0, progress[AchieveData.ACHIEVE_IDS[(int)AchieveData.eTYPE.FIRST_STAGE_CLEAR]]);
         Assert.Equal(100.0, progress[AchieveData.ACHIEVE_IDS[(int)AchieveData.eTYPE.CHAPTER_1_CLEAR]]);
         Assert.Equal(2, progress.Count);
+        // Each increment adds its steps, the second as well as the first.
+        string oil10 = AchieveData.ACHIEVE_IDS[(int)AchieveData.eTYPE.USE_OIL_10];
+        DRARIRAGoogleGameCenter.IncrementAchievement(oil10, 1, null);
+        DRARIRAGoogleGameCenter.IncrementAchievement(oil10, 1, null);
+        Assert.Equal(2, GooglePlayGames.PlayGamesPlatform.Instance.Steps[oil10]);
         Game.Tap("btn_gamecenter");
         Assert.Contains("PlayGames.ShowAchievementsUI", Driver.Output);
         Game.NoErrors();
@@ -140,6 +147,8 @@ public class JobTests
             Driver.Run(2f);
         }
         Assert.Equal(21, Story.Centre());
+        // Past the right end no board is refilled beyond the hidden end slot, 22.
+        for (int i = 1; i <= 4; i++) { Assert.InRange(Story.Stage(Game.Find("board" + i).transform), 19, 22); }
         Game.Tap("chapter4");
         Driver.Run(2f);
         Assert.NotNull(Game.Find("WNDStory(Clone)"));
@@ -163,7 +172,7 @@ public class JobTests
     [Fact]
     public void ClearingAStageSavesItAndPlaysTheClearAnimation()
     {
-        Game.Play(0, 1);
+        Game.Play(4, 5);
         Game.Walk(CMap.mInst.ExitGatePos);
         Assert.False(CMap.mInst.IsOpenGate());
         Game.Walk(CMap.mInst.KeyPos);
@@ -177,9 +186,9 @@ public class JobTests
         Assert.Null(Game.Find("open door"));
         Driver.Run(1.5f);
         Assert.NotNull(Game.Find("WNDStory(Clone)"));
-        Assert.Equal(1, GameData.ClearStage);
-        Assert.Equal(2, GameData.Stage);
-        Assert.Equal(new string[] { "2", "1" }, Saves.StageItem()[0..2]);
+        Assert.Equal(5, GameData.ClearStage);
+        Assert.Equal(6, GameData.Stage);
+        Assert.Equal(new string[] { "6", "5" }, Saves.StageItem()[0..2]);
 
         bool broke = false;
         for (int i = 0; i < 600 && Game.Find("PopupAchieve") == null; i++)
@@ -189,8 +198,13 @@ public class JobTests
         }
         Assert.True(broke);
         Assert.Equal("First stage Clear", Game.Find("PopupAchieve/achieve/text").GetComponent<TextMesh>().text);
-        Assert.Equal("thumb_1", Story.CentreBoard().Find("thumbnail").GetComponent<tk2dSprite>().CurrentSprite.name);
+        Assert.Equal("thumb_5", Story.CentreBoard().Find("thumbnail").GetComponent<tk2dSprite>().CurrentSprite.name);
+        // The first clear of stage 5 raises the class: the screen shakes, then the class breaks once.
         Game.Tap("PopupAchieve");
+        Driver.Run(0.3f);
+        Assert.False(Game.Find("anim_class").GetComponent<Animator>().enabled);
+        Assert.NotNull(Game.Find("KeyLock"));
+        Driver.Run(1f);
         Assert.Null(Game.Find("KeyLock"));
         Game.NoErrors();
     }

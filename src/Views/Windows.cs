@@ -34,14 +34,17 @@ public static partial class Views
         Set(title, "mFocus", Sprite("focus", t, "title_focus", 0f, 0f, -0.1f));
         Set(title, "mOpenFlame", Anim("open flame", t, 0f, -1f, -0.3f, null, null).transform);
         Set(title, "mFire", Sprite("fire", t, "title_fire", 0f, -1f, 0f).transform);
-        Set(title, "mLeftBtns", Obj("left buttons", t, -2.4f, 0f, 0f).transform);
+        // The left buttons show once the intro has run.
+        GameObject left = Obj("left buttons", t, -2.4f, 0f, 0f);
+        Set(title, "mLeftBtns", left.transform);
 
         Button("btn_story", t, title, "ClickStory", 0f, -1.6f, 3f, 1f);
         Set(title, "mInfiniteBTN", Button("btn_infinity", t, title, "ClickInfinity", 0f, -2.8f, 3f, 1f).GetComponent<tk2dSprite>());
         Set(title, "mCBOX_BTN", Button("btn_cbox", t, title, "ClickCollection", -2.2f, -4.6f, 1f, 1f).transform);
         Button("btn_pbox", t, title, "ClickPBox", 2.2f, -4.6f, 1f, 1f);
         Button("btn_config", t, title, "ClickConfig", 2.6f, 5f, 0.8f, 0.8f);
-        Button("btn_gamecenter", t, title, "ClickGameCenter", -2.6f, 5f, 0.8f, 0.8f);
+        Button("btn_gamecenter", left.transform, title, "ClickGameCenter", -0.2f, 5f, 0.8f, 0.8f);
+        left.SetActive(false);
 
         GameObject exit = Popup("exit popup", t, 0f);
         Button("btn_yes", exit.transform, title, "ClickYes", -1f, -0.5f, 1.6f, 0.8f);

@@ -1,6 +1,6 @@
 // Stand-in for Google Play Games: once activated it is Social.Active; sign-in answers not signed in
-// unless a test lets it succeed; signed in, achievement progress is kept and reports are answered
-// true.
+// unless a test lets it succeed; signed in, achievement progress and steps are kept and reports are
+// answered true.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,6 +31,7 @@ namespace GooglePlayGames
         public static bool DebugLogEnabled;
         public static PlayGamesPlatform Instance { get { return sInstance; } }
         public readonly Dictionary<string, double> Progress = new Dictionary<string, double>();
+        public readonly Dictionary<string, int> Steps = new Dictionary<string, int>();
 
         // For tests only: the next sign-ins succeed.
         public static void LetSignInSucceed() { sSignInAllowed = true; }
@@ -63,6 +64,12 @@ namespace GooglePlayGames
         {
             if (mSignedIn) { Progress[_id] = _progress; }
             Debug.Log("PlayGames.ReportProgress " + _id + " " + _progress);
+            if (_callback != null) { _callback(mSignedIn); }
+        }
+
+        public void IncrementAchievement(string _id, int _steps, Action<bool> _callback)
+        {
+            if (mSignedIn) { Steps[_id] = (Steps.ContainsKey(_id) ? Steps[_id] : 0) + _steps; }
             if (_callback != null) { _callback(mSignedIn); }
         }
 
