@@ -39,37 +39,37 @@ public class Anim : MonoBehaviour
         mAnimator.enabled = false;
         yield return new WaitForEndOfFrame();
 
-        UI mUI = UI.mInst;
+        UI ui = UI.mInst;
 
         if (name == "get_key")
         {
             // Destroy takes effect after the current frame's update, so the rest of the branch
             // still runs on this object.
             Destroy(gameObject);
-            Vector3 tmpPos = mUI.mKeyIcon.transform.position;
+            Vector3 tmpPos = ui.mKeyIcon.transform.position;
             GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_key"), new Vector3(tmpPos.x, tmpPos.y, tmpPos.z), Quaternion.identity);
             // The name is reset because Instantiate appends "(Clone)". The spawned object's own
             // completion must match the "ui_key" branch.
             tmpObj.name = "ui_key";
-            tmpObj.transform.parent = mUI.transform;
+            tmpObj.transform.parent = ui.transform;
         }
         else if (name == "ui_key")
         {
             Destroy(gameObject);
-            mUI.IsVisibleKeyIcon = true;
+            ui.IsVisibleKeyIcon = true;
         }
         else if (name == "get_hammer")
         {
             Destroy(gameObject);
-            Vector3 tmpPos = mUI.mHammerIcon.transform.position;
+            Vector3 tmpPos = ui.mHammerIcon.transform.position;
             GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_hammer"), new Vector3(tmpPos.x, tmpPos.y, tmpPos.z), Quaternion.identity);
             tmpObj.name = "ui_hammer";
-            tmpObj.transform.parent = mUI.transform;
+            tmpObj.transform.parent = ui.transform;
         }
         else if (name == "ui_hammer")
         {
             Destroy(gameObject);
-            mUI.IsVisibleHammerIcon = true;
+            ui.IsVisibleHammerIcon = true;
         }
         else if (name == "open door")
         {
@@ -92,7 +92,7 @@ public class Anim : MonoBehaviour
 
                 WNDPlay.mInst.PlayStoneEff2(tmpPos);
 
-                mUI.SetInputLock(false);
+                ui.SetInputLock(false);
             }
             else
             {
@@ -124,8 +124,8 @@ public class Anim : MonoBehaviour
                 if (WNDPlay.state == WNDPlay.eSTATE.MOVE_SELECT)
                 {
                     mPlayCnt = 0;
-                    mUI.SetVisibleInput(true);
-                    mUI.SetInputLock(false);
+                    ui.SetVisibleInput(true);
+                    ui.SetInputLock(false);
                     WNDPlay.state = WNDPlay.eSTATE.PLAY;
                 }
                 else
@@ -136,8 +136,8 @@ public class Anim : MonoBehaviour
             else
             {
                 mPlayCnt = 0;
-                mUI.SetVisibleInput(true);
-                mUI.SetInputLock(false);
+                ui.SetVisibleInput(true);
+                ui.SetInputLock(false);
             }
         }
         else if (name == "open flame")

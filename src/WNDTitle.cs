@@ -98,10 +98,10 @@ public class WNDTitle : MonoBehaviour
 
             if( mIsBackKeyPress )
             {
-                Camera mCam                 = (Camera)FindObjectOfType( typeof( Camera ) );
-                Vector3 _CamPos             = mCam.transform.position;
+                Camera cam                  = (Camera)FindObjectOfType( typeof( Camera ) );
+                Vector3 camPos              = cam.transform.position;
                 mExitPopup.SetActive( true );
-                mExitPopup.transform.position   = new Vector3( _CamPos.x, _CamPos.y, _CamPos.z + 1 );
+                mExitPopup.transform.position   = new Vector3( camPos.x, camPos.y, camPos.z + 1 );
             }
             else
             {
@@ -115,13 +115,13 @@ public class WNDTitle : MonoBehaviour
         // for one frame, 4 pulses the focus.
         if( mState == 1 )
         {
-            float mAlpha        = mGamma.color.a;
+            float alpha         = mGamma.color.a;
             // At 0.5 per second, a fade from alpha 1 takes two seconds.
-            mAlpha              -= Time.deltaTime * 0.5f;
+            alpha               -= Time.deltaTime * 0.5f;
 
-            if( 0.0f < mAlpha )
+            if( 0.0f < alpha )
             {
-                mGamma.color    = new Color( 0, 0, 0, mAlpha );
+                mGamma.color    = new Color( 0, 0, 0, alpha );
             }
             else
             {
@@ -145,12 +145,12 @@ public class WNDTitle : MonoBehaviour
         }
         else if( mState == 2 )
         {
-            float mAlpha        = mLogo.color.a;
-            mAlpha              += Time.deltaTime * 0.5f;
+            float alpha         = mLogo.color.a;
+            alpha               += Time.deltaTime * 0.5f;
 
-            if( mAlpha < 1.0f )
+            if( alpha < 1.0f )
             {
-                mLogo.color     = new Color( 1, 1, 1, mAlpha );
+                mLogo.color     = new Color( 1, 1, 1, alpha );
             }
             else
             {
@@ -172,28 +172,28 @@ public class WNDTitle : MonoBehaviour
         }
         else if( mState == 4 )
         {
-            float mAlpha        = mFocus.color.a;
+            float alpha         = mFocus.color.a;
             if( mStateFocus == 0 )
             {
-                mAlpha              -= Time.deltaTime * 0.5f;
+                alpha               -= Time.deltaTime * 0.5f;
                 // The alpha is clamped at 0 or 1 and then reverses direction. At 0.5 per second,
                 // one full pulse takes four seconds.
-                if( mAlpha < 0 )
+                if( alpha < 0 )
                 {
-                    mAlpha          = 0;
+                    alpha           = 0;
                     mStateFocus     = 1;
                 }
             }
             else
             {
-                mAlpha              += Time.deltaTime * 0.5f;
-                if( 1.0f < mAlpha )
+                alpha               += Time.deltaTime * 0.5f;
+                if( 1.0f < alpha )
                 {
-                    mAlpha          = 1.0f;
+                    alpha           = 1.0f;
                     mStateFocus     = 0;
                 }
             }
-            mFocus.color        = new Color( 1f, 1f, 1f, mAlpha );
+            mFocus.color        = new Color( 1f, 1f, 1f, alpha );
         }
 
     }
@@ -204,12 +204,12 @@ public class WNDTitle : MonoBehaviour
 
         // Selects the stage after the last cleared one, capped at 50. For example, ClearStage 49
         // gives 50, and ClearStage 60 also gives 50.
-        int mStage              = GameData.ClearStage + 1;
-        if( 50 <= mStage )
+        int stage               = GameData.ClearStage + 1;
+        if( 50 <= stage )
         {
-            mStage              = 50;
+            stage               = 50;
         }
-        GameData.Stage          = mStage;
+        GameData.Stage          = stage;
 
         App.SetState( App.eSTATE.STORY );
     }
@@ -239,12 +239,12 @@ public class WNDTitle : MonoBehaviour
 
     void ClickPBox()
     {
-        Vector3 _pos        = Camera.main.transform.position;
-        _pos.z              += 1;
+        Vector3 pos         = Camera.main.transform.position;
+        pos.z               += 1;
 
         enabled             = false;
         // The shop's close callback re-enables this component.
-        PopupShop.mInst.Init( _pos, new System.Action( ClosePopupShop ) );
+        PopupShop.mInst.Init( pos, new System.Action( ClosePopupShop ) );
     }
 
     void ClosePopupShop()
@@ -322,8 +322,8 @@ public class WNDTitle : MonoBehaviour
                     if( _callback != null ) _callback( _ret );
                     // Completed achievements of types 0 to 21 are re-unlocked after each sign-in,
                     // so AchieveData.ACHIEVE_IDS needs at least 22 entries in enum order.
-                    int mCnt        = 22;
-                    for( int i = 0 ; i < mCnt ; ++i )
+                    int cnt         = 22;
+                    for( int i = 0 ; i < cnt ; ++i )
                     {
                         if( AchieveData.IsComplete( (AchieveData.eTYPE)i ) )
                         {
