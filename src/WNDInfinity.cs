@@ -517,7 +517,7 @@ public class WNDInfinity : MonoBehaviour
         Vector3 pos = mBox.position;
         pos.z = mReward.position.z;
         mReward.position = pos;
-        StartCoroutine(ShowGitfIcon());
+        StartCoroutine(ShowGiftIcon());
 
         Sound.Play(Sound.eSND.ITEM);
     }
@@ -526,7 +526,7 @@ public class WNDInfinity : MonoBehaviour
     /// The icon grows 0.1 per frame from 0.1 to 1.3, which takes 12 frames. It then stays for a
     /// second and hides.
     /// </summary>
-    private IEnumerator ShowGitfIcon()
+    private IEnumerator ShowGiftIcon()
     {
         yield return new WaitForEndOfFrame();
 
@@ -538,7 +538,7 @@ public class WNDInfinity : MonoBehaviour
             mReward.gameObject.SetActive(false);
         }
         else {
-            StartCoroutine(ShowGitfIcon());
+            StartCoroutine(ShowGiftIcon());
         }
     }
 }
