@@ -357,7 +357,7 @@ public class GameData
 		else if(ClearStage < 25)		return eTCLASS.PIONEER;
 		else if(ClearStage < 30)		return eTCLASS.MAZE_GUIDE;
 		else if(ClearStage < 35)		return eTCLASS.ADVENTURER;
-		else if(ClearStage < MAX_COLLECTION_CNT) return eTCLASS.EXPLORERS;
+		else if(ClearStage < 40)		return eTCLASS.EXPLORERS;
 		else if(ClearStage < 45)		return eTCLASS.THESEUS;
 		else							return eTCLASS.ICARUS;
 	}
@@ -387,7 +387,7 @@ public class GameData
 		if(_stage <= 10)			return 60;
 		else if(_stage <= 20)		return 90;
 		else if(_stage <= 30)		return 150;
-		else if(_stage <= MAX_COLLECTION_CNT)		return 210;
+		else if(_stage <= 40)		return 210;
 		else						return 240;
 	}
 }
