@@ -11,7 +11,7 @@ public class AppStart : MonoBehaviour
 		Application.targetFrameRate = 60;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         
-		Screen.SetResolution(640, 1136, true);
+		Screen.SetResolution((int)App.W, (int)App.H, true);
         DRARIRANativeUtil.SetHideSystemUI(true);
 	}
 	

@@ -41,7 +41,7 @@ public class StoryList : MonoBehaviour
             mBG.SetSprite("s_bord_1");
             // Only stages 1 to 50 get digits; outside that range the entry shows just the closed
             // board, with no text or number.
-            if(_stage > 0 && _stage <= 50)
+            if(_stage > 0 && _stage <= GameData.MAX_STORY_MAP_CNT)
                 SetStageNum(_stage);
             else
             {

@@ -479,10 +479,9 @@ public class WNDCollection : MonoBehaviour
 
             if (mTapIdx == 0)
             {
-                int cnt = 40;
                 // Only owned items can be tapped. The 40 cells are checked in order and the first
                 // hit wins.
-                for (int i = 0; i < cnt; ++i)
+                for (int i = 0; i < GameData.MAX_COLLECTION_CNT; ++i)
                 {
                     if (GameData.HaveCollection(i))
                     {
@@ -656,7 +655,7 @@ public class WNDCollection : MonoBehaviour
         int idx = 0;
         string spr_name = string.Empty;
         tk2dSprite spr = null;
-        mCObjs = new Transform[40];
+        mCObjs = new Transform[GameData.MAX_COLLECTION_CNT];
 
         // This expects 8 children named "1" to "8" under the collection group, each holding "obj1"
         // to "obj5". Cell i * 5 + j matches the collection index used by HaveCollection.

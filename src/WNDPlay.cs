@@ -83,11 +83,11 @@ public class WNDPlay : MonoBehaviour
 			stage = GameData.Stage;
 			// The stage maps to one of 50 map files: stage 51 loads stage001 and stage 100 loads
 			// stage050.
-			stage = 1+(stage-1)%50;
+			stage = 1+(stage-1)%GameData.MAX_STORY_MAP_CNT;
 		}
 		else {
 			stage = GameData.StageInf;
-			stage = 1+(stage-1)%50;
+			stage = 1+(stage-1)%GameData.MAX_INFINITY_MAP_CNT;
 		}
 
 		// This builds a three-digit file name, for example 7 becomes "MapData/stage007".
@@ -111,7 +111,7 @@ public class WNDPlay : MonoBehaviour
 		}
 		
 		// The last story stage begins with the key held and the gate already open.
-		if (GameData.GameMode == GameData.eGAME_MODE.STORY && stage >= 50) {
+		if (GameData.GameMode == GameData.eGAME_MODE.STORY && stage >= GameData.MAX_STORY_MAP_CNT) {
 			GameData.HaveKey = true;
 			CMap.mInst.OpenGate();
 		}
@@ -290,7 +290,7 @@ public class WNDPlay : MonoBehaviour
 				GameData.IsClearStage = true;
                 currStage += 1;
 			}
-            if (currStage > 50) currStage = 50;
+            if (currStage > GameData.MAX_STORY_MAP_CNT) currStage = GameData.MAX_STORY_MAP_CNT;
             GameData.Stage = currStage;
             GameData.SaveStageItem();
             App.SetState(App.eSTATE.STORY);

@@ -168,11 +168,9 @@ public class WNDStory : MonoBehaviour {
 			mAnimBoard.enabled = false;
 			
 			// トロフィーパーフェクトチェック
-			int bgn = 2;
-			int end = 7;
-			// Achievement types 2 through 7 are checked once here, inclusive, after each clear.
-			// The class is recalculated afterwards.
-			for ( int i = bgn, max = end; i <= max; ++i ) {
+			// The stage and chapter achievements, FIRST_STAGE_CLEAR through CHAPTER_5_CLEAR, are
+			// checked once here after each clear. The class is recalculated afterwards.
+			for ( int i = (int)AchieveData.eTYPE.FIRST_STAGE_CLEAR; i <= (int)AchieveData.eTYPE.CHAPTER_5_CLEAR; ++i ) {
 				if ( AchieveData.Check((AchieveData.eTYPE)i) ) {
 					AchieveData.Add((AchieveData.eTYPE)i);
 				}
@@ -520,7 +518,7 @@ public class WNDStory : MonoBehaviour {
 		// playable stage past the clear plus a hidden end slot. From 50 clears onward it is
 		// mClearStage + 1. For example, 10 clears gives 12 and 50 clears gives 51.
 		int max = mClearStage + 2;
-		if ( mClearStage >= 50 ) {
+		if ( mClearStage >= GameData.MAX_STORY_MAP_CNT ) {
 			max = mClearStage + 1;
 		}
 		return max;
@@ -792,7 +790,7 @@ public class WNDStory : MonoBehaviour {
 		trans.localScale = new Vector3(_scale, _scale, 1f);
 		tk2dSprite sprite = trans.GetComponent<tk2dSprite>();
 		// Boards for stages outside 1..50 are hidden but still scaled and positioned.
-		if ( _stage <= 0 || _stage > 50 ) {
+		if ( _stage <= 0 || _stage > GameData.MAX_STORY_MAP_CNT ) {
 			trans.gameObject.SetActive(false);
 		} else {
 			trans.gameObject.SetActive(true);
@@ -958,7 +956,7 @@ public class WNDStory : MonoBehaviour {
 		// before.
 		if ( stage <= 1 ) {
 			mLeftArrow.gameObject.SetActive(false);
-		} else if ( stage >= 50 ) {
+		} else if ( stage >= GameData.MAX_STORY_MAP_CNT ) {
 			mRightArrow.gameObject.SetActive(false);
 		} else {
 			mLeftArrow.gameObject.SetActive(true);
@@ -974,7 +972,7 @@ public class WNDStory : MonoBehaviour {
 		int stage = mLists[GetCenterListIdx()].mStage;
 		if ( stage <= 1 ) {
 			mLeftArrow.gameObject.SetActive(false);
-		} else if ( stage >= 50 ) {
+		} else if ( stage >= GameData.MAX_STORY_MAP_CNT ) {
 			mRightArrow.gameObject.SetActive(false);
 		} else {
 			mLeftArrow.gameObject.SetActive(true);

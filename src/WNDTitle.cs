@@ -205,9 +205,9 @@ public class WNDTitle : MonoBehaviour
         // Selects the stage after the last cleared one, capped at 50. For example, ClearStage 49
         // gives 50, and ClearStage 60 also gives 50.
         int stage               = GameData.ClearStage + 1;
-        if( 50 <= stage )
+        if( GameData.MAX_STORY_MAP_CNT <= stage )
         {
-            stage               = 50;
+            stage               = GameData.MAX_STORY_MAP_CNT;
         }
         GameData.Stage          = stage;
 
