@@ -47,7 +47,7 @@ public class Anim : MonoBehaviour
             // still runs on this object.
             Destroy(gameObject);
             Vector3 tmpPos = ui.mKeyIcon.transform.position;
-            GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_key"), new Vector3(tmpPos.x, tmpPos.y, tmpPos.z), Quaternion.identity);
+            GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_key"), tmpPos, Quaternion.identity);
             // The name is reset because Instantiate appends "(Clone)". The spawned object's own
             // completion must match the "ui_key" branch.
             tmpObj.name = "ui_key";
@@ -62,7 +62,7 @@ public class Anim : MonoBehaviour
         {
             Destroy(gameObject);
             Vector3 tmpPos = ui.mHammerIcon.transform.position;
-            GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_hammer"), new Vector3(tmpPos.x, tmpPos.y, tmpPos.z), Quaternion.identity);
+            GameObject tmpObj = (GameObject)Instantiate(DRARIRAUtil.LoadRes("Anim/ui_hammer"), tmpPos, Quaternion.identity);
             tmpObj.name = "ui_hammer";
             tmpObj.transform.parent = ui.transform;
         }

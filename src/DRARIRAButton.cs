@@ -84,7 +84,7 @@ public class DRARIRAButton : MonoBehaviour
 
         if (_clip != null && listener != null)
         {
-            AudioSource audio = listener. audio;
+            AudioSource audio = listener.audio;
 
             if (audio == null)
             {

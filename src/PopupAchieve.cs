@@ -20,8 +20,8 @@ public class PopupAchieve : MonoBehaviour {
     private void Awake()
     {
         PopupAchieve.mInst = this;
-        base.enabled = false;
-        base.gameObject.SetActive(false);
+        this.enabled = false;
+        this.gameObject.SetActive(false);
     }
 
     private void Update()
@@ -65,9 +65,9 @@ public class PopupAchieve : MonoBehaviour {
         this.mTimeScale = Time.timeScale;
         Time.timeScale = 0f;
         this.mIsTouch = false;
-        base.enabled = true;
-        base.gameObject.SetActive(true);
-        base.transform.position = _pos;
+        this.enabled = true;
+        this.gameObject.SetActive(true);
+        this.transform.position = _pos;
         this.mOnClose = _onClose;
         this.SetAchieve(_id);
     }
@@ -102,8 +102,8 @@ public class PopupAchieve : MonoBehaviour {
             }
         }
         Time.timeScale = this.mTimeScale;
-        base.enabled = false;
-        base.gameObject.SetActive(false);
+        this.enabled = false;
+        this.gameObject.SetActive(false);
         System.Action onClose = this.mOnClose;
         this.mOnClose = null;
         if (onClose != null)

@@ -20,8 +20,8 @@ public class PopupCollection : MonoBehaviour {
     private void Awake()
     {
         PopupCollection.mInst = this;
-        base.enabled = false;
-        base.gameObject.SetActive(false);
+        this.enabled = false;
+        this.gameObject.SetActive(false);
     }
 
     private void Update()
@@ -66,9 +66,9 @@ public class PopupCollection : MonoBehaviour {
         this.mTimeScale = Time.timeScale;
         Time.timeScale = 0f;
         this.mIsTouch = false;
-        base.enabled = true;
-        base.gameObject.SetActive(true);
-        base.transform.position = _pos;
+        this.enabled = true;
+        this.gameObject.SetActive(true);
+        this.transform.position = _pos;
         this.mOnClose = _onClose;
 
         // Memories 0-19 are A_1 to A_20 and 20-39 are B_1 to B_20, as on the Collection screen.
@@ -87,13 +87,13 @@ public class PopupCollection : MonoBehaviour {
     private void ClickClose()
     {
         Time.timeScale = this.mTimeScale;
-        base.enabled = false;
-        base.gameObject.SetActive(false);
+        this.enabled = false;
+        this.gameObject.SetActive(false);
         System.Action onClose = this.mOnClose;
         this.mOnClose = null;
         if (this.mIsNew && AchieveData.IsOpenPopup())
         {
-            PopupAchieve.mInst.Init(base.transform.position, onClose);
+            PopupAchieve.mInst.Init(this.transform.position, onClose);
         }
         else if (onClose != null)
         {

@@ -246,7 +246,7 @@ public class PopupConfig : MonoBehaviour {
 
 	public static float GetVolume()
 	{
-		float snd = (float)mSnd;
+		float snd = mSnd;
 		float rate = snd / 100f;
 
 		return rate;
@@ -338,7 +338,7 @@ public class PopupConfig : MonoBehaviour {
 	private void RotateDialog(int _rate)
 	{
 		mDialog.localRotation = Quaternion.identity;
-		float rate = (float)_rate;
+		float rate = _rate;
 		float bai = 3f;
 		mDialog.Rotate(Vector3.forward, -(rate * bai));
 	}

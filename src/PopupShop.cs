@@ -24,14 +24,14 @@ public class PopupShop : MonoBehaviour {
     private void Awake()
     {
         PopupShop.mInst = this;
-        base.enabled = false;
-        base.gameObject.SetActive(false);
+        this.enabled = false;
+        this.gameObject.SetActive(false);
         this.mOnComplete = null;
         for (int i = 0; i < 4; i++)
         {
             this.SetCnt(i, this.GetBuyCnt(i));
         }
-        base.transform.position = Vector3.zero;
+        this.transform.position = Vector3.zero;
         DRARIRAInapp.Instance.Init(PUBLIC_KEY, PIDS, new Action<string>(this.AddItem));
     }
 
@@ -59,9 +59,9 @@ public class PopupShop : MonoBehaviour {
     {
         Sound.Play(Sound.eSND.POPUP);
         Time.timeScale = 0f;
-        base.enabled = true;
-        base.gameObject.SetActive(true);
-        base.transform.position = _pos;
+        this.enabled = true;
+        this.gameObject.SetActive(true);
+        this.transform.position = _pos;
         this.mOnComplete = _onComplete;
         this.mToastFrm = 0;
         this.mToastResult.gameObject.SetActive(false);
@@ -135,7 +135,7 @@ public class PopupShop : MonoBehaviour {
                 this.mToastResult.gameObject.SetActive(false);
             }
         }
-        if (base.enabled && Input.GetKeyUp(KeyCode.Escape))
+        if (this.enabled && Input.GetKeyUp(KeyCode.Escape))
         {
             this.ClickBack();
         }
@@ -177,9 +177,9 @@ public class PopupShop : MonoBehaviour {
                 AchieveData.Add(AchieveData.eTYPE.FIRST_PURCHASE);
                 if (AchieveData.IsOpenPopup())
                 {
-                    base.enabled = false;
-                    base.gameObject.SetActive(false);
-                    PopupAchieve.mInst.Init(base.transform.position, new Action(this.CloseAchieve));
+                    this.enabled = false;
+                    this.gameObject.SetActive(false);
+                    PopupAchieve.mInst.Init(this.transform.position, this.CloseAchieve);
                 }
             }
             if (language == SystemLanguage.Korean)
@@ -216,8 +216,8 @@ public class PopupShop : MonoBehaviour {
     /// </summary>
     private void CloseAchieve()
     {
-        base.enabled = true;
-        base.gameObject.SetActive(true);
+        this.enabled = true;
+        this.gameObject.SetActive(true);
     }
 
     /// <summary>

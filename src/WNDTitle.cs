@@ -244,7 +244,7 @@ public class WNDTitle : MonoBehaviour
 
         enabled             = false;
         // The shop's close callback re-enables this component.
-        PopupShop.mInst.Init( pos, new System.Action( ClosePopupShop ) );
+        PopupShop.mInst.Init( pos, ClosePopupShop );
     }
 
     void ClosePopupShop()
